@@ -19,18 +19,18 @@ namespace StationSlotDustbin
             try
             {
                 // If any of the three types is missing, tryGet stays null and the probe is off.
-                Type mainTypeDef = AccessTools.TypeByName("SampleAndHoldSim.MainManager");
-                Type factoryTypeDef = AccessTools.TypeByName("SampleAndHoldSim.FactoryManager");
-                Type modeTypeDef = AccessTools.TypeByName("SampleAndHoldSim.FactoryMode");
-                if (mainTypeDef == null || factoryTypeDef == null || modeTypeDef == null)
+                Type mainType = AccessTools.TypeByName("SampleAndHoldSim.MainManager");
+                Type factoryType = AccessTools.TypeByName("SampleAndHoldSim.FactoryManager");
+                Type modeType = AccessTools.TypeByName("SampleAndHoldSim.FactoryMode");
+                if (mainType == null || factoryType == null || modeType == null)
                 {
                     return;
                 }
-                tryGet = AccessTools.Method(mainTypeDef, "TryGet", null, null);
-                modeField = AccessTools.Field(factoryTypeDef, "Mode");
+                tryGet = AccessTools.Method(mainType, "TryGet");
+                modeField = AccessTools.Field(factoryType, "Mode");
                 // Enum.Parse throws when there is no Frozen member, and the catch then switches
                 // the probe off.
-                frozenValue = Enum.Parse(modeTypeDef, "Frozen");
+                frozenValue = Enum.Parse(modeType, "Frozen");
                 if (tryGet == null || modeField == null)
                 {
                     // tryGet alone is what Available and IsFrozen check, so clearing it is enough
