@@ -100,7 +100,7 @@ namespace StationSlotDustbin
                 return;
             }
             // With no mark in the copied parameters, every matching slot is turned off.
-            int[] p7 = BlueprintMark.Read(p) ?? new int[BlueprintMark.MaxSlots];
+            int[] marked = BlueprintMark.Read(p) ?? new int[BlueprintMark.MaxSlots];
             bool turned = false;
             for (int k = 0; k < st.storage.Length && k < BlueprintMark.MaxSlots; k++)
             {
@@ -108,7 +108,7 @@ namespace StationSlotDustbin
                 // A slot is rewritten only when p[k * 6] equals its current item.
                 if (item > 0 && p[k * 6] == item)
                 {
-                    turned |= Plugin.Store.Set(factory.planetId, st.id, item, p7[k] == item);
+                    turned |= Plugin.Store.Set(factory.planetId, st.id, item, marked[k] == item);
                 }
             }
             // All slots are re-sent, but only if at least one trash state actually changed.
