@@ -52,8 +52,7 @@ namespace StationSlotDustbin
         // entries is logged.
         public void Import(BinaryReader r)
         {
-            (int kept, int dropped) = Store.Import(r,
-                (planet, station, slot, item) => Game.SlotHolds(planet, station, slot, item));
+            (int kept, int dropped) = Store.Import(r, Game.SlotHolds);
             Log.LogInfo($"loaded {kept} trash slot(s)" + (dropped > 0 ? $", dropped {dropped} whose slot no longer holds the saved item" : ""));
         }
 
