@@ -41,14 +41,14 @@ namespace StationSlotDustbin
 
         private readonly struct Key : IEquatable<Key>
         {
-            public readonly int P, S, I;
-            public Key(int p, int s, int i) { P = p; S = s; I = i; }
-            public bool Equals(Key o) => P == o.P && S == o.S && I == o.I;
+            public readonly int Planet, Station, Item;
+            public Key(int planet, int station, int item) { Planet = planet; Station = station; Item = item; }
+            public bool Equals(Key o) => Planet == o.Planet && Station == o.Station && Item == o.Item;
             public override bool Equals(object obj) => obj is Key k && Equals(k);
             /// <summary>
             /// Collisions only cost lookups, since Equals compares all three ids.
             /// </summary>
-            public override int GetHashCode() => (P * 397 ^ S) * 397 ^ I;
+            public override int GetHashCode() => (Planet * 397 ^ Station) * 397 ^ Item;
         }
 
         private readonly object gate = new object();
@@ -147,7 +147,7 @@ namespace StationSlotDustbin
                 var drop = new List<Key>();
                 foreach (Key k in map.Keys)
                 {
-                    if (k.P == planetId && k.S == stationId)
+                    if (k.Planet == planetId && k.Station == stationId)
                     {
                         drop.Add(k);
                     }
