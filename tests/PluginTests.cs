@@ -3,8 +3,8 @@ using SampleAndHoldSim;
 using StationSlotDustbin;
 using Xunit;
 
-// One test a job, through Plugin as Awake joins it to the game.
-public class JobTests
+// One test for each thing the mod does, through Plugin as Awake joins it to the game.
+public class PluginTests
 {
     private readonly World w = new World();
 

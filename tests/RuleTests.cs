@@ -2,7 +2,7 @@ using System.IO;
 using StationSlotDustbin;
 using Xunit;
 
-// The rules and error paths that the jobs rest on.
+// The rules and error paths that the plugin rests on.
 public class RuleTests
 {
     [Fact]
